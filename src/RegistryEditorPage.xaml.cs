@@ -75,10 +75,12 @@ namespace RegistryEditor
         
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
-            // Back is enabled only below the root list. The view model may already hold a path
-            // when the page loads again, and the CurrentPath handler does not run until the path
-            // changes.
+            // Back, New key and New value are enabled only below the root list. The view model
+            // may already hold a path when the page loads, set by App before this page subscribed,
+            // and the CurrentPath handler does not run until the path changes.
             appBarIconBack.IsEnabled = App.ViewModel.CurrentPath != string.Empty;
+            appBarMenuItemNewKey.IsEnabled = appBarIconBack.IsEnabled;
+            appBarMenuItemNewValue.IsEnabled = appBarIconBack.IsEnabled;
         }
         
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)

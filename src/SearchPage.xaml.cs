@@ -250,8 +250,6 @@ namespace RegistryEditor
 
                         foreach (string valueName in key.GetValueNames())
                         {
-                            // With both options on, a value whose name does not match is still
-                            // skipped for data matching, because of the else.
                             if (lookAtValues)
                             {
                                 if (matchWholeStringOnly)
@@ -259,6 +257,7 @@ namespace RegistryEditor
                                     if (valueName.Equals(stringValue, StringComparison.OrdinalIgnoreCase))
                                     {
                                         AddResult(new RegistryItem(rootKey, subKey, valueName, false));
+                                        continue;
                                     }
                                 }
                                 else
@@ -266,10 +265,11 @@ namespace RegistryEditor
                                     if (valueName.IndexOf(stringValue, StringComparison.OrdinalIgnoreCase) != -1)
                                     {
                                         AddResult(new RegistryItem(rootKey, subKey, valueName, false));
+                                        continue;
                                     }
                                 }
                             }
-                            else if (lookAtData)
+                            if (lookAtData)
                             {
                                 RegistryValueType valueType = key.GetValueType(valueName);
                                 switch (valueType)
