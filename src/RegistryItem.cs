@@ -230,21 +230,27 @@ namespace RegistryEditor
                     RegistryKey key = RootKey.OpenSubKey(SubKey);
                     if (key != null)
                     {
-                        valueType = key.GetValueType(name);
-                        switch (valueType)
+                        try
                         {
-                            case RegistryValueType.REG_DWORD:
-                                return key.GetDwordValue(name).ToString();
-                            case RegistryValueType.REG_SZ:
-                                return key.GetStringValue(name);
-                            case RegistryValueType.REG_MULTI_SZ:
-                                return string.Join("  ", key.GetMultiStringValue(name));
-                            case RegistryValueType.REG_BINARY:
-                                return BitConverter.ToString(key.GetBinaryValue(name));
+                            valueType = key.GetValueType(name);
+                            switch (valueType)
+                            {
+                                case RegistryValueType.REG_DWORD:
+                                    return key.GetDwordValue(name).ToString();
+                                case RegistryValueType.REG_SZ:
+                                    return key.GetStringValue(name);
+                                case RegistryValueType.REG_MULTI_SZ:
+                                    return string.Join("  ", key.GetMultiStringValue(name));
+                                case RegistryValueType.REG_BINARY:
+                                    return BitConverter.ToString(key.GetBinaryValue(name));
+                            }
                         }
-                        // Reached only for unlisted types; the listed cases return before this
-                        // close.
-                        key.Close();
+                        finally
+                        {
+                            // The listed cases return from inside the try, so the key is closed
+                            // here for every type.
+                            key.Close();
+                        }
                     }
                 }
                 return string.Empty;
