@@ -169,7 +169,8 @@ namespace RegistryEditor
                 {
                     subkeys.AddRange(key.GetSubKeyNames());
                     values.AddRange(key.GetValueNames());
-                    key.Close();
+                    // A null SubKey means the hive itself, which is not closed like an opened subkey.
+                    if (SubKey != null) key.Close();
                 }
 
                 // workaround for one standard registry value in each of these restricted standard keys

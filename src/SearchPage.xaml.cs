@@ -194,6 +194,7 @@ namespace RegistryEditor
         /// </summary>
         private void SearchRegistry(RegistryKey rootKey, string subKey)
         {
+            RegistryKey key = null;
             try
             {
                 // Polled once per key, so a cancel takes effect at the next key visited rather
@@ -215,7 +216,7 @@ namespace RegistryEditor
                     Console.WriteLine(subKey);
                     // A null subKey means the hive itself, which must not be closed like an opened
                     // subkey is below.
-                    RegistryKey key = subKey == null ? rootKey : rootKey.OpenSubKey(subKey);
+                    key = subKey == null ? rootKey : rootKey.OpenSubKey(subKey);
                     if (key != null)
                     {
                         foreach (string keyName in key.GetSubKeyNames())
@@ -303,13 +304,18 @@ namespace RegistryEditor
                                 }
                             }
                         }
-
-                        key.Close();
                     }
                 }
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (key != null && subKey != null)
+                {
+                    key.Close();
+                }
             }
         }
 
