@@ -63,7 +63,7 @@ namespace RegistryEditor
 
         private void Search_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && Search.Text.Length > 0)
             {
                 StartSearch();
             }
