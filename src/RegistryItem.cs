@@ -32,8 +32,8 @@ namespace RegistryEditor
         }
 
         /// <summary>
-        /// Items built this way have no RootKey, so Info shows empty for keys; for values, the
-        /// Path, ValueType and Info getters would dereference a null RootKey.
+        /// Items built this way have no RootKey, so Info shows empty for keys and Path is the name
+        /// alone; for values, the Path, ValueType and Info getters would dereference a null RootKey.
         /// </summary>
         public RegistryItem(string name, bool isRegistryKey)
         {
@@ -73,7 +73,8 @@ namespace RegistryEditor
         /// <summary>
         /// For a value, Path is the containing key; for a key, it includes the key's own name.
         /// Example: root "HKLM", SubKey "Software", name "Foo" gives "HKLM\Software\Foo" for a key
-        /// and "HKLM\Software" for a value.
+        /// and "HKLM\Software" for a value. A hive on the root list has no RootKey, and its name is
+        /// its path.
         /// </summary>
         public string Path
         {
@@ -85,6 +86,7 @@ namespace RegistryEditor
                 }
                 else
                 {
+                    if (RootKey == null) return name;
                     return string.Format("{0}\\{1}\\{2}", RootKey.Path, SubKey, name);
                 }
             }

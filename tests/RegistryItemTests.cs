@@ -76,5 +76,24 @@ namespace RegistryEditor.Tests
             Assert.Equal("new", Registry.CurrentUser.OpenSubKey("EditTest").GetStringValue("Label"));
             Assert.Equal("new", label.Info);
         }
+
+        [Fact]
+        public void DeletingThroughRowPathsRemovesKeyAndValueAndRefusesAHive()
+        {
+            Registry.CreateKey(@"HKEY_CURRENT_USER\DeleteTest\Child");
+            Registry.SetStringValue(@"HKEY_CURRENT_USER\DeleteTest", "Gone", "g");
+            MainViewModel viewModel = new MainViewModel();
+            viewModel.CurrentPath = @"HKEY_CURRENT_USER\DeleteTest";
+
+            // The editor page deletes a row by its Path, with the value's name for a value.
+            Assert.True(Registry.DeleteKey(Item(viewModel, "Child").Path));
+            Assert.True(Registry.DeleteValue(Item(viewModel, "Gone").Path, "Gone"));
+            Assert.Equal(0, Registry.CurrentUser.OpenSubKey("DeleteTest").SubKeyCount);
+            Assert.Equal(0, Registry.CurrentUser.OpenSubKey("DeleteTest").ValueCount);
+
+            viewModel.CurrentPath = string.Empty;
+            Assert.False(Registry.DeleteKey(Item(viewModel, "HKEY_CURRENT_USER").Path));
+            Assert.NotNull(Registry.CurrentUser.OpenSubKey("DeleteTest"));
+        }
     }
 }
