@@ -276,19 +276,17 @@ namespace RegistryEditor
                                 switch (valueType)
                                 {
                                     case RegistryValueType.REG_SZ:
-                                        // This local hides the search-text field, which is why the
-                                        // field is reached through this.stringValue.
-                                        string stringValue = key.GetStringValue(valueName);
+                                        string data = key.GetStringValue(valueName);
                                         if (matchWholeStringOnly)
                                         {
-                                            if (stringValue.Equals(this.stringValue, StringComparison.OrdinalIgnoreCase))
+                                            if (data.Equals(stringValue, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 AddResult(new RegistryItem(rootKey, subKey, valueName, false));
                                             }
                                         }
                                         else
                                         {
-                                            if (stringValue.IndexOf(this.stringValue, StringComparison.OrdinalIgnoreCase) != -1)
+                                            if (data.IndexOf(stringValue, StringComparison.OrdinalIgnoreCase) != -1)
                                             {
                                                 AddResult(new RegistryItem(rootKey, subKey, valueName, false));
                                             }
