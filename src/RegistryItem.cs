@@ -369,7 +369,7 @@ namespace RegistryEditor
             {
                 BitmapImage image = new BitmapImage();
                 // SetSource must run before the stream is disposed at the end of the using block.
-                image.SetSource(resource.Stream);
+                image.SetSource(stream);
                 return image;
             }
         }
