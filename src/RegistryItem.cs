@@ -267,16 +267,16 @@ namespace RegistryEditor
                     {
                         case RegistryValueType.REG_DWORD:
                             {
-                                uint dWordValue = 0;
+                                uint dwordValue;
                                 // Input must parse as an unsigned decimal; negatives, hex text or
                                 // values over 4294967295 fail here and show the error box.
-                                if (uint.TryParse(value.ToString(), out dWordValue))
+                                if (uint.TryParse(value.ToString(), out dwordValue))
                                 {
                                     // Path for a value is its containing key, which is what the
                                     // writer expects along with the value name.
-                                    if (Registry.SetDwordValue(Path, name, dWordValue))
+                                    if (Registry.SetDwordValue(Path, name, dwordValue))
                                     {
-                                        info = string.Format("0x{0:X8} ({0})", dWordValue);
+                                        info = string.Format("0x{0:X8} ({0})", dwordValue);
                                     }
                                     else
                                     {
