@@ -252,11 +252,11 @@ namespace RegistryEditor
             // SelectedItem.
             if (App.ViewModel.SelectedItem.IsRegistryKey)
             {
-                string currentpath = App.ViewModel.CurrentPath;
+                string currentPath = App.ViewModel.CurrentPath;
                 // A hive name on its own becomes the whole path. Anything deeper is joined with a
                 // backslash, for example "HKEY_LOCAL_MACHINE" plus "System" gives
                 // "HKEY_LOCAL_MACHINE\System".
-                App.ViewModel.CurrentPath = (currentpath == string.Empty) ? App.ViewModel.SelectedItem.Name : string.Format("{0}\\{1}", currentpath, App.ViewModel.SelectedItem.Name);
+                App.ViewModel.CurrentPath = (currentPath == string.Empty) ? App.ViewModel.SelectedItem.Name : string.Format("{0}\\{1}", currentPath, App.ViewModel.SelectedItem.Name);
             }
             else
             {
